@@ -1,0 +1,8 @@
+using System.ComponentModel;
+
+namespace DevComponents.DotNetBar
+{
+    public class ElementStyle : Component
+    {
+    }
+}
