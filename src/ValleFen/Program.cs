@@ -35,11 +35,12 @@ using FastReport;
 			try {
 				string caminhoIcone = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\ValleFen\lanvinex-ico.ico";
 
-				// Recriar forces the icon to be rewritten. The folder must already exist, or
-				// FileStream throws and registration is skipped.
+				// Recriar forces the icon to be rewritten. The per-user folder is created first,
+				// so FileStream can write the icon there.
 				if (!File.Exists(caminhoIcone) | Recriar) {
 					
 					// cria ambiente do usuario
+					Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\ValleFen");
                     FileStream Icone = new FileStream(caminhoIcone,System.IO.FileMode.Create, System.IO.FileAccess.Write);
                     ReadWriteStream(Assembly.GetExecutingAssembly().GetManifestResourceStream("ValleFen.lanvinex-ico.ico"), Icone);					
 
@@ -61,12 +62,12 @@ using FastReport;
 				RegistryKey reg4 = (reg2.OpenSubKey("shell") == null ? reg2.CreateSubKey("shell") : reg2.OpenSubKey("shell"));
 				RegistryKey reg5 = (reg4.OpenSubKey("open") == null ? reg4.CreateSubKey("open") : reg4.OpenSubKey("open"));
 				RegistryKey reg6 = (reg5.OpenSubKey("command") == null ? reg5.CreateSubKey("command") : reg5.OpenSubKey("command", true));
-				// The quote closes after Parametros, so the switches end up inside the quoted
-				// executable argument. Example: "...exe -E: -M:" "%1".
-				reg6.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + Parametros + "\" \"%1\"");
+				// Only the executable is quoted, and the file name is quoted right after the
+				// switches, so it arrives inside the last one. Example: "...exe" -E: -M:"%1".
+				reg6.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\"" + Parametros + "\"%1\"");
 				RegistryKey reg7 = (reg4.OpenSubKey("edit") == null ? reg4.CreateSubKey("edit") : reg4.OpenSubKey("edit"));
 				RegistryKey reg8 = (reg7.OpenSubKey("command") == null ? reg7.CreateSubKey("command") : reg7.OpenSubKey("command", true));
-				reg8.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + Parametros + "\" \"%1\"");
+				reg8.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\"" + Parametros + "\"%1\"");
 			} catch {
 			}
 		}
@@ -246,7 +247,6 @@ using FastReport;
 			string VNomeImpressora = "";
 			string VExtensao = "";
 			List<Eventos> ListaEventos = new List<Eventos>();
-			Application.ExitThread();
 
             if (ListaLida.Length == 1)
             {
