@@ -81,4 +81,23 @@ public class ProgramTests
         ProgramLanvinexReport.ApagaAmbienteUsuario();
         Assert.False(Directory.Exists(folder));
     }
+
+    [Fact]
+    public void PrinterNameIsTheQueueOrTheDefault()
+    {
+        Assert.Equal("OFFICE", ProgramLanvinexReport.DefineImpressora("OFFICE"));
+        Assert.Equal(new System.Drawing.Printing.PrinterSettings().PrinterName, ProgramLanvinexReport.DefineImpressora(""));
+    }
+
+    [Fact]
+    public void DirectPrintWritesTheJobIntoTheQueuesFile()
+    {
+        // The queue of stubs/printer/setup.sh writes each job into this file.
+        string output = "/tmp/office-printer.ps";
+        File.Delete(output);
+        Run("-ID:office", "-A:" + Path.Combine(Data, "template.frx"));
+        for (int i = 0; i < 100 && !(File.Exists(output) && new FileInfo(output).Length > 0); i++)
+            System.Threading.Thread.Sleep(300);
+        Assert.StartsWith("%!PS", File.ReadAllText(output));
+    }
 }
