@@ -10,8 +10,6 @@ namespace FastReport
 {
     public class Report : IDisposable
     {
-        private XmlDocument document = new XmlDocument();
-
         public PrintSettings PrintSettings { get; } = new PrintSettings();
 
         /// <summary>
@@ -19,19 +17,17 @@ namespace FastReport
         /// </summary>
         internal List<string[]> Rows { get; } = new List<string[]>();
 
-        internal XmlDocument Document { get { return document; } }
+        internal XmlDocument Document { get; } = new XmlDocument();
 
         public void Load(string fileName)
         {
-            document = new XmlDocument();
-            document.Load(fileName);
-            Rows.Clear();
+            Document.Load(fileName);
         }
 
         public void Prepare()
         {
             Rows.Clear();
-            foreach (XmlElement band in document.SelectNodes("/Report/ReportPage/*"))
+            foreach (XmlElement band in Document.SelectNodes("/Report/ReportPage/*"))
             {
                 List<string> cells = new List<string>();
                 foreach (XmlElement text in band.SelectNodes("TextObject"))

@@ -10,8 +10,8 @@ namespace DevComponents.DotNetBar.TextMarkup
         public Graphics Graphics;
         public Font CurrentFont;
         public Color CurrentForeColor;
-        public Point Offset = Point.Empty;
-        public Rectangle ClipRectangle = Rectangle.Empty;
+        public Point Offset;
+        public Rectangle ClipRectangle;
         public bool RightToLeft;
         public bool HotKeyPrefixVisible;
         public bool HyperLink;
