@@ -61,7 +61,7 @@ namespace FastReport.Design
                 preview.Controls.Add(new TextBox
                 {
                     Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both,
-                    Lines = new System.Collections.Generic.List<string>(designer.ActiveReport.Lines("\t")).ToArray()
+                    Lines = designer.ActiveReport.Lines("\t")
                 });
                 preview.ShowDialog();
             }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Xml;
 
 namespace FastReport
@@ -41,10 +42,9 @@ namespace FastReport
             export.Export(this, fileName);
         }
 
-        internal IEnumerable<string> Lines(string separator)
+        internal string[] Lines(string separator)
         {
-            foreach (string[] row in Rows)
-                yield return String.Join(separator, row);
+            return Rows.Select(row => String.Join(separator, row)).ToArray();
         }
 
         /// <summary>
@@ -64,17 +64,17 @@ namespace FastReport
                         if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK) return;
                 }
                 else printDocument.PrintController = new StandardPrintController();
-                List<string> lines = new List<string>(Lines(" "));
+                string[] lines = Lines(" ");
                 int next = 0;
                 printDocument.PrintPage += (sender, e) =>
                 {
                     using (Font font = new Font(FontFamily.GenericSansSerif, 10))
                     {
                         float y = e.MarginBounds.Top;
-                        for (; next < lines.Count && y + font.Height <= e.MarginBounds.Bottom; next++, y += font.Height)
+                        for (; next < lines.Length && y + font.Height <= e.MarginBounds.Bottom; next++, y += font.Height)
                             e.Graphics.DrawString(lines[next], font, Brushes.Black, e.MarginBounds.Left, y);
                     }
-                    e.HasMorePages = next < lines.Count;
+                    e.HasMorePages = next < lines.Length;
                 };
                 printDocument.Print();
             }
