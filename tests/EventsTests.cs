@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using ValleFen;
 using Xunit;
 
@@ -68,5 +69,24 @@ public class EventsTests : IDisposable
         };
         Assert.False(ProgramLanvinexReport.ExecutaEventos(events, "A"));
         Assert.Empty(Log());
+    }
+
+    [Fact]
+    public void ViewRunsItsEventsOverTheWholeConnectionAndEndsOnAMissingFile()
+    {
+        using (Process view = ProgramTests.Start("-V:", "-A:" + Path.Combine(ProgramTests.Data, "template.frx"), "-C:Connection=SQL;" + connection.Replace("Data Source=", "Data Source=tcp:"),
+            "-T:A:CREATE TABLE log (v TEXT)", "-T:A:INSERT INTO log VALUES ('before')"))
+        {
+            // The preview stays open until the user closes it, so the run is ended once the events ran.
+            for (int i = 0; i < 100 && Log().Length == 0; i++)
+                Thread.Sleep(300);
+            view.Kill();
+        }
+        Assert.Equal(new[] { "before" }, Log());
+
+        Process missing = ProgramTests.Start("-V:", "-A:" + ProgramTests.TempFile(".frx"));
+        // Answers the message that the file is missing.
+        Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"LANVINEX Report\" key Return") { UseShellExecute = false }).WaitForExit();
+        ProgramTests.Ended(missing);
     }
 }

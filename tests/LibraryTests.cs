@@ -76,4 +76,28 @@ public class LibraryTests
             Assert.Equal(new Rectangle(10, 5, 30, element.Bounds.Height), element.RenderBounds);
         }
     }
+
+    static Bitmap RenderPrefixed(bool prefixHandling, bool prefixVisible)
+    {
+        Bitmap bitmap = new Bitmap(100, 30);
+        using (Graphics g = Graphics.FromImage(bitmap))
+        using (Font font = new Font(FontFamily.GenericSansSerif, 12))
+        {
+            MarkupDrawContext d = new MarkupDrawContext(g, font, Color.Black, false) { HotKeyPrefixVisible = prefixVisible };
+            TextElement element = new TextElement { Text = "&File", EnablePrefixHandling = prefixHandling };
+            element.Measure(new Size(100, 30), d);
+            element.Render(d);
+        }
+        return bitmap;
+    }
+
+    [Fact]
+    public void TextElementWithoutPrefixHandlingDrawsThePrefixAsItMeasuresIt()
+    {
+        using (Bitmap shown = RenderPrefixed(true, true))
+        using (Bitmap unhandled = RenderPrefixed(false, false))
+            for (int x = 0; x < shown.Width; x++)
+                for (int y = 0; y < shown.Height; y++)
+                    Assert.Equal(shown.GetPixel(x, y), unhandled.GetPixel(x, y));
+    }
 }

@@ -19,15 +19,28 @@ public class ProgramTests
     }
 
     /// <summary>
-    /// Runs ValleFen.exe under Mono as a user would, and waits for it to end.
+    /// Starts ValleFen.exe under Mono as a user would.
+    /// </summary>
+    internal static Process Start(params string[] args)
+    {
+        return Process.Start(new ProcessStartInfo("mono", "\"" + Exe + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\""))) { UseShellExecute = false, RedirectStandardError = true });
+    }
+
+    /// <summary>
+    /// Runs ValleFen.exe, and waits for it to end without an error.
     /// </summary>
     internal static void Run(params string[] args)
     {
-        ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Exe + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\""))) { UseShellExecute = false, RedirectStandardError = true };
-        using (Process process = Process.Start(start))
+        Ended(Start(args));
+    }
+
+    internal static void Ended(Process started)
+    {
+        using (Process process = started)
         {
             Assert.True(process.WaitForExit(60000));
-            Assert.Equal("", process.StandardError.ReadToEnd());
+            // Mono's Windows Forms at times warns on opening the display that it could not set the X locale modifiers.
+            Assert.Equal("", process.StandardError.ReadToEnd().Replace("Could not set X locale modifiers\n", ""));
             Assert.Equal(0, process.ExitCode);
         }
     }

@@ -323,7 +323,7 @@ using FastReport;
 							// name the provider and the fourth is a separator. Example:
 							// "-C:Key=ORA;Data Source=X" gives provider "ORA" and connection "Data
 							// Source=X".
-							VConexao = MontaParametro(arqTemp[1].Split((char)61), "=", 1); // '='
+							VConexao = MontaParametro(MontaParametro(arqTemp, ":", 1).Split((char)61), "=", 1); // '='
 							VConexaoProvider = VConexao.Substring(0, 3);
 							VConexao = VConexao.Substring(4, VConexao.Length - 4);
 						}
@@ -356,19 +356,19 @@ using FastReport;
                         MessageBox.Show("O arquivo '" + VArqModeloEntrada + "' não é válido para edição.\rVerifique a existência e as permissões do arquivo.", "LANVINEX Report", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         if (MessageBox.Show("Deseja iniciar o LANVINEX Report em modo Design para a criação de um novo relatório?", "LANVINEX Report", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
                             VTipoExecucao = TipoExecucao.Design;
-                        else Application.Exit();
+                        else return;
                     }
                     else if (VTipoExecucao == TipoExecucao.Visulizador && !System.IO.File.Exists(VArqRelatorioSaida))
                     {
                         MessageBox.Show("O arquivo '" + VArqRelatorioSaida + "' não é válido para visualização.\rVerifique a existência e as permissões do arquivo", "LANVINEX Report", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        Application.Exit();
+                        return;
                     }
                     else if (VTipoExecucao == TipoExecucao.Gerador)
                     {
                         if (!System.IO.File.Exists(VArqModeloEntrada) || String.IsNullOrEmpty(VArqRelatorioSaida))
                         {
                             MessageBox.Show("A geração do relatório não pode ser executada.\rVerifique a existência e as permissões do arquivo '" + VArqModeloEntrada + "'", "LANVINEX Report", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            Application.Exit();
+                            return;
                         }
                     }
                     else if (VTipoExecucao == TipoExecucao.Exportacao)
@@ -376,7 +376,7 @@ using FastReport;
                         if (!System.IO.File.Exists(VArqModeloEntrada) || String.IsNullOrEmpty(VNomeImpressora) || String.IsNullOrEmpty(VArqRelatorioSaida) || VTipoExportacao == TipoExportacao.Nenhum)
                         {
                             MessageBox.Show("A geração do relatório para exportação no formato definido não pode ser executada.\rVerifique a existência do modelo e as permissões dos arquivos.", "LANVINEX Report", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            Application.Exit();
+                            return;
                         }
                     }
                     else if (VTipoExecucao == TipoExecucao.ImprimeDireto)
@@ -403,10 +403,12 @@ using FastReport;
                         // byte instead of rewritten line by line.
                         if (ListaLida.Length > 0 && ListaComParametrosNaoNulos(ListaLida)) // Só criar se existir algum parâmetro definido
                         {
+                            System.IO.StreamReader arq = null;
+                            System.IO.StreamWriter arqOut = null;
                             try
                             {
-                                System.IO.StreamReader arq = new System.IO.StreamReader(VArqModeloEntrada);
-                                System.IO.StreamWriter arqOut = new System.IO.StreamWriter(VArqRelatorioSaida);
+                                arq = new System.IO.StreamReader(VArqModeloEntrada);
+                                arqOut = new System.IO.StreamWriter(VArqRelatorioSaida);
                                 string reportTemp = "";
                                 while (reportTemp != null) // Se for null é fim 
                                 {
@@ -478,6 +480,8 @@ using FastReport;
                             }
                             catch
                             {
+                                if (arq != null) arq.Close();
+                                if (arqOut != null) arqOut.Close();
                                 VTipoExecucao = TipoExecucao.Nenhum;
                             }
                         }
@@ -511,8 +515,7 @@ using FastReport;
 				if (MessageBox.Show("Existem erros nos parâmetros de chamada do LANVINEX Report.\rDeseja inicializar o editor em modo design?", "LANVINEX Report", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.OK)
 					VTipoExecucao = TipoExecucao.Design;
 			}
-			// Application.Exit does not stop Main during validation, so execution reaches this
-			// point. Only the Environment.Exit calls end the process early.
+			// A failed validation above has already ended Main, so it never reaches this point.
 			if (VTipoExecucao != TipoExecucao.Nenhum)
 			{
 				if (VTipoExecucao == TipoExecucao.Exportacao)
@@ -578,7 +581,9 @@ using FastReport;
 							// With -B, the exported file is opened with its associated
 							// application.
 							if (VAbrirNoVisualizador) System.Diagnostics.Process.Start(VNomeImpressora);
-						} catch {}
+						} catch (Exception error) {
+							MessageBox.Show(error.Message);
+						}
 						Application.Exit();
 					}
 				}

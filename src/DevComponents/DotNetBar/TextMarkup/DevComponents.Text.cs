@@ -67,6 +67,7 @@ namespace DevComponents.DotNetBar.TextMarkup
                 else
                     textSize = Size.Ceiling(d.Graphics.MeasureString(m_Text, d.CurrentFont, 0, stringFormat));
             }
+            stringFormat.Dispose();
             
             // Size only: the location stays at the origin and Render shifts it by d.Offset.
             Bounds = new Rectangle(Point.Empty, textSize);
@@ -85,7 +86,7 @@ namespace DevComponents.DotNetBar.TextMarkup
             stringFormat.FormatFlags = StringFormatFlags.NoWrap;
             if (d.RightToLeft)
                 stringFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
-            if(d.HotKeyPrefixVisible)
+            if(d.HotKeyPrefixVisible || !m_EnablePrefixHandling)
                 stringFormat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
             else
                 stringFormat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Hide;
@@ -112,6 +113,7 @@ namespace DevComponents.DotNetBar.TextMarkup
                 using (SolidBrush solidBrush = new SolidBrush(d.CurrentForeColor))
                     g.DrawString(m_Text, d.CurrentFont, solidBrush, bounds, stringFormat);
             }
+            stringFormat.Dispose();
 
             if ((d.HyperLink && (d.HyperlinkStyle == null || d.HyperlinkStyle.UnderlineStyle != eHyperlinkUnderlineStyle.None)) ||
                 d.Underline)
