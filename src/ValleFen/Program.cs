@@ -53,21 +53,21 @@ using FastReport;
 						Registry.ClassesRoot.DeleteSubKeyTree(AliasFile);
 					}
 				}
-				RegistryKey reg = (Registry.ClassesRoot.OpenSubKey(@Extensao) == null ? Registry.ClassesRoot.CreateSubKey(@Extensao) : Registry.ClassesRoot.OpenSubKey(@Extensao, true));
-				reg.SetValue("", AliasFile);
-				RegistryKey reg2 = (Registry.ClassesRoot.OpenSubKey(@AliasFile) == null ? Registry.ClassesRoot.CreateSubKey(@AliasFile) : Registry.ClassesRoot.OpenSubKey(@AliasFile, true));
-				reg2.SetValue("", NomePrograma);
-				RegistryKey reg3 = (reg2.OpenSubKey("DefaultIcon") == null ? reg2.CreateSubKey("DefaultIcon") : reg2.OpenSubKey("DefaultIcon", true));
-				reg3.SetValue("", caminhoIcone);
-				RegistryKey reg4 = (reg2.OpenSubKey("shell") == null ? reg2.CreateSubKey("shell") : reg2.OpenSubKey("shell"));
-				RegistryKey reg5 = (reg4.OpenSubKey("open") == null ? reg4.CreateSubKey("open") : reg4.OpenSubKey("open"));
-				RegistryKey reg6 = (reg5.OpenSubKey("command") == null ? reg5.CreateSubKey("command") : reg5.OpenSubKey("command", true));
+				RegistryKey chaveExtensao = (Registry.ClassesRoot.OpenSubKey(@Extensao) == null ? Registry.ClassesRoot.CreateSubKey(@Extensao) : Registry.ClassesRoot.OpenSubKey(@Extensao, true));
+				chaveExtensao.SetValue("", AliasFile);
+				RegistryKey chaveAlias = (Registry.ClassesRoot.OpenSubKey(@AliasFile) == null ? Registry.ClassesRoot.CreateSubKey(@AliasFile) : Registry.ClassesRoot.OpenSubKey(@AliasFile, true));
+				chaveAlias.SetValue("", NomePrograma);
+				RegistryKey chaveIcone = (chaveAlias.OpenSubKey("DefaultIcon") == null ? chaveAlias.CreateSubKey("DefaultIcon") : chaveAlias.OpenSubKey("DefaultIcon", true));
+				chaveIcone.SetValue("", caminhoIcone);
+				RegistryKey chaveShell = (chaveAlias.OpenSubKey("shell") == null ? chaveAlias.CreateSubKey("shell") : chaveAlias.OpenSubKey("shell"));
+				RegistryKey chaveAbrir = (chaveShell.OpenSubKey("open") == null ? chaveShell.CreateSubKey("open") : chaveShell.OpenSubKey("open"));
+				RegistryKey chaveComandoAbrir = (chaveAbrir.OpenSubKey("command") == null ? chaveAbrir.CreateSubKey("command") : chaveAbrir.OpenSubKey("command", true));
 				// Only the executable is quoted, and the file name is quoted right after the
 				// switches, so it arrives inside the last one. Example: "...exe" -E: -M:"%1".
-				reg6.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\"" + Parametros + "\"%1\"");
-				RegistryKey reg7 = (reg4.OpenSubKey("edit") == null ? reg4.CreateSubKey("edit") : reg4.OpenSubKey("edit"));
-				RegistryKey reg8 = (reg7.OpenSubKey("command") == null ? reg7.CreateSubKey("command") : reg7.OpenSubKey("command", true));
-				reg8.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\"" + Parametros + "\"%1\"");
+				chaveComandoAbrir.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\"" + Parametros + "\"%1\"");
+				RegistryKey chaveEditar = (chaveShell.OpenSubKey("edit") == null ? chaveShell.CreateSubKey("edit") : chaveShell.OpenSubKey("edit"));
+				RegistryKey chaveComandoEditar = (chaveEditar.OpenSubKey("command") == null ? chaveEditar.CreateSubKey("command") : chaveEditar.OpenSubKey("command", true));
+				chaveComandoEditar.SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\"" + Parametros + "\"%1\"");
 			} catch {
 			}
 		}
@@ -244,7 +244,7 @@ using FastReport;
 			TipoExportacao VTipoExportacao = TipoExportacao.Nenhum;
 			bool VAbrirNoVisualizador = false;
 			bool VArquivoSaidaExiste = false;
-			string VNomeImpressora = "";
+			string VArqExportacao = "";
 			string VExtensao = "";
 			List<Eventos> ListaEventos = new List<Eventos>();
 
@@ -258,14 +258,14 @@ using FastReport;
             	// as a kept parameter.
             	ListaLida[0] = null; // Apaga primeira Linha que e' referente ao Programa que esta' sendo executado
 				int indiceParametro = 0;
-                foreach (string ArquivoTexto in ListaLida)
+                foreach (string Parametro in ListaLida)
                 {
-                    if (ArquivoTexto != null)
+                    if (Parametro != null)
                     {
                         // Each argument is split at ':' into the switch and its value.
                         // MontaParametro rejoins the value with ':' so drive letters in paths
                         // survive. Example: "-M:C:\a.frx" gives "C:\a.frx".
-                        string[] arqTemp = ArquivoTexto.Split((char)58); // ':'
+                        string[] arqTemp = Parametro.Split((char)58); // ':'
                         if ((arqTemp[0]).ToUpper() == "-S")
                                 VTipoExecucao = TipoExecucao.Ambiente;
                         if ((arqTemp[0]).ToUpper() == "-U") { ApagaAmbienteUsuario();VTipoExecucao = TipoExecucao.Ambiente; }
@@ -273,10 +273,10 @@ using FastReport;
                         {
                             // The text after "-F:" is split at '='. The left side is the format
                             // name, which is case-sensitive, and the right side is the export
-                            // target path, stored in VNomeImpressora. Without an '=', parArq[1]
+                            // target path, stored in VArqExportacao. Without an '=', parArq[1]
                             // throws.
                             String[] parArq = MontaParametro(arqTemp, ":", 1).Split((char)61); // '='
-                            VNomeImpressora = parArq[1];
+                            VArqExportacao = parArq[1];
                             VExtensao = parArq[0].Trim();
                             switch (VExtensao)
                             {
@@ -334,7 +334,7 @@ using FastReport;
 							// on is the command, so colons inside the command survive. Example:
 							// "-T:A:EXEC P1" gives type "A" and command "EXEC P1". With a single
 							// ':' the type and command are separated by '=' instead.
-							if (ArquivoTexto.Length - ArquivoTexto.Replace(":", "").Length > 1) ListaEventos.Add(new Eventos(ArquivoTexto.Substring(3, 1), ArquivoTexto.Substring(5, ArquivoTexto.Length - 5), VConexao, VConexaoProvider));
+							if (Parametro.Length - Parametro.Replace(":", "").Length > 1) ListaEventos.Add(new Eventos(Parametro.Substring(3, 1), Parametro.Substring(5, Parametro.Length - 5), VConexao, VConexaoProvider));
 							else {
 								string[] arqTemp2 = arqTemp[1].Split((char)61); // '='
 								ListaEventos.Add(new Eventos(arqTemp2[0], MontaParametro(arqTemp2,"=", 1), VConexao, VConexaoProvider));
@@ -373,7 +373,7 @@ using FastReport;
                     }
                     else if (VTipoExecucao == TipoExecucao.Exportacao)
                     {
-                        if (!System.IO.File.Exists(VArqModeloEntrada) || String.IsNullOrEmpty(VNomeImpressora) || String.IsNullOrEmpty(VArqRelatorioSaida) || VTipoExportacao == TipoExportacao.Nenhum)
+                        if (!System.IO.File.Exists(VArqModeloEntrada) || String.IsNullOrEmpty(VArqExportacao) || String.IsNullOrEmpty(VArqRelatorioSaida) || VTipoExportacao == TipoExportacao.Nenhum)
                         {
                             MessageBox.Show("A geração do relatório para exportação no formato definido não pode ser executada.\rVerifique a existência do modelo e as permissões dos arquivos.", "LANVINEX Report", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return;
@@ -530,57 +530,57 @@ using FastReport;
 							if (VTipoExportacao == TipoExportacao.PDF) {
 								FastReport.Export.Pdf.PDFExport PDFExport = new FastReport.Export.Pdf.PDFExport();
 								PDFExport.ShowProgress = false;
-								VReport.Export(PDFExport, VNomeImpressora);
+								VReport.Export(PDFExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.CSV) {
 								FastReport.Export.Csv.CSVExport CSVExport = new FastReport.Export.Csv.CSVExport();
 								CSVExport.ShowProgress = false;
-								VReport.Export(CSVExport, VNomeImpressora);
+								VReport.Export(CSVExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.DBF) {
 								FastReport.Export.Dbf.DBFExport DBFExport = new FastReport.Export.Dbf.DBFExport();
 								DBFExport.ShowProgress = false;
-								VReport.Export(DBFExport, VNomeImpressora);
+								VReport.Export(DBFExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.HTML) {
 								FastReport.Export.Html.HTMLExport HTMLExport = new FastReport.Export.Html.HTMLExport();
 								HTMLExport.ShowProgress = false;
-								VReport.Export(HTMLExport, VNomeImpressora);
+								VReport.Export(HTMLExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.JPG) {
 								FastReport.Export.Image.ImageExport JPGExport = new FastReport.Export.Image.ImageExport();
 								JPGExport.ShowProgress = false;
 								JPGExport.ImageFormat = FastReport.Export.Image.ImageExportFormat.Jpeg;
-								VReport.Export(JPGExport, VNomeImpressora);
+								VReport.Export(JPGExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.MHT) {
 								FastReport.Export.Mht.MHTExport MHTExport = new FastReport.Export.Mht.MHTExport();
 								MHTExport.ShowProgress = false;
-								VReport.Export(MHTExport, VNomeImpressora);
+								VReport.Export(MHTExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.ODS) {
 								FastReport.Export.Odf.ODSExport ODSExport = new FastReport.Export.Odf.ODSExport();
 								ODSExport.ShowProgress = false;
-								VReport.Export(ODSExport, VNomeImpressora);
+								VReport.Export(ODSExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.RTF) {
 								FastReport.Export.RichText.RTFExport RTFExport = new FastReport.Export.RichText.RTFExport();
 								RTFExport.ShowProgress = false;
-								VReport.Export(RTFExport, VNomeImpressora);
+								VReport.Export(RTFExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.XML) {
 								FastReport.Export.Xml.XMLExport XMLExport = new FastReport.Export.Xml.XMLExport();
 								XMLExport.ShowProgress = false;
-								VReport.Export(XMLExport, VNomeImpressora);
+								VReport.Export(XMLExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.PPTX) {
 								FastReport.Export.OoXML.PowerPoint2007Export PPTXExport = new FastReport.Export.OoXML.PowerPoint2007Export();
 								PPTXExport.ShowProgress = false;
-								VReport.Export(PPTXExport, VNomeImpressora);
+								VReport.Export(PPTXExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.XLSX) {
 								FastReport.Export.OoXML.Excel2007Export XLSXExport = new FastReport.Export.OoXML.Excel2007Export();
 								XLSXExport.ShowProgress = false;
-								VReport.Export(XLSXExport, VNomeImpressora);
+								VReport.Export(XLSXExport, VArqExportacao);
 							} else if (VTipoExportacao == TipoExportacao.TXT) {
 								FastReport.Export.Csv.CSVExport TXTExport = new FastReport.Export.Csv.CSVExport();
 								TXTExport.Separator = String.Empty;
 								TXTExport.ShowProgress = false;
-								VReport.Export(TXTExport, VNomeImpressora);
+								VReport.Export(TXTExport, VArqExportacao);
 							}
 							// With -B, the exported file is opened with its associated
 							// application.
-							if (VAbrirNoVisualizador) System.Diagnostics.Process.Start(VNomeImpressora);
+							if (VAbrirNoVisualizador) System.Diagnostics.Process.Start(VArqExportacao);
 						} catch (Exception error) {
 							MessageBox.Show(error.Message);
 						}
