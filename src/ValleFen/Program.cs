@@ -12,7 +12,6 @@ namespace ValleFen {
     using System.Data.OracleClient;
     using System.Data.SqlClient;
     using System.Data.OleDb;
-    using ValleFen;
     using FastReport.Utils;
 using FastReport;
 
@@ -53,9 +52,9 @@ using FastReport;
 						Registry.ClassesRoot.DeleteSubKeyTree(AliasFile);
 					}
 				}
-				RegistryKey chaveExtensao = (Registry.ClassesRoot.OpenSubKey(@Extensao) == null ? Registry.ClassesRoot.CreateSubKey(@Extensao) : Registry.ClassesRoot.OpenSubKey(@Extensao, true));
+				RegistryKey chaveExtensao = (Registry.ClassesRoot.OpenSubKey(Extensao) == null ? Registry.ClassesRoot.CreateSubKey(Extensao) : Registry.ClassesRoot.OpenSubKey(Extensao, true));
 				chaveExtensao.SetValue("", AliasFile);
-				RegistryKey chaveAlias = (Registry.ClassesRoot.OpenSubKey(@AliasFile) == null ? Registry.ClassesRoot.CreateSubKey(@AliasFile) : Registry.ClassesRoot.OpenSubKey(@AliasFile, true));
+				RegistryKey chaveAlias = (Registry.ClassesRoot.OpenSubKey(AliasFile) == null ? Registry.ClassesRoot.CreateSubKey(AliasFile) : Registry.ClassesRoot.OpenSubKey(AliasFile, true));
 				chaveAlias.SetValue("", NomePrograma);
 				RegistryKey chaveIcone = (chaveAlias.OpenSubKey("DefaultIcon") == null ? chaveAlias.CreateSubKey("DefaultIcon") : chaveAlias.OpenSubKey("DefaultIcon", true));
 				chaveIcone.SetValue("", caminhoIcone);
@@ -265,7 +264,7 @@ using FastReport;
                         // Each argument is split at ':' into the switch and its value.
                         // MontaParametro rejoins the value with ':' so drive letters in paths
                         // survive. Example: "-M:C:\a.frx" gives "C:\a.frx".
-                        string[] arqTemp = Parametro.Split((char)58); // ':'
+                        string[] arqTemp = Parametro.Split(':');
                         if ((arqTemp[0]).ToUpper() == "-S")
                                 VTipoExecucao = TipoExecucao.Ambiente;
                         if ((arqTemp[0]).ToUpper() == "-U") { ApagaAmbienteUsuario();VTipoExecucao = TipoExecucao.Ambiente; }
@@ -275,7 +274,7 @@ using FastReport;
                             // name, which is case-sensitive, and the right side is the export
                             // target path, stored in VArqExportacao. Without an '=', parArq[1]
                             // throws.
-                            String[] parArq = MontaParametro(arqTemp, ":", 1).Split((char)61); // '='
+                            String[] parArq = MontaParametro(arqTemp, ":", 1).Split('=');
                             VArqExportacao = parArq[1];
                             VExtensao = parArq[0].Trim();
                             switch (VExtensao)
@@ -323,7 +322,7 @@ using FastReport;
 							// name the provider and the fourth is a separator. Example:
 							// "-C:Key=ORA;Data Source=X" gives provider "ORA" and connection "Data
 							// Source=X".
-							VConexao = MontaParametro(MontaParametro(arqTemp, ":", 1).Split((char)61), "=", 1); // '='
+							VConexao = MontaParametro(MontaParametro(arqTemp, ":", 1).Split('='), "=", 1);
 							VConexaoProvider = VConexao.Substring(0, 3);
 							VConexao = VConexao.Substring(4, VConexao.Length - 4);
 						}
@@ -336,7 +335,7 @@ using FastReport;
 							// ':' the type and command are separated by '=' instead.
 							if (Parametro.Length - Parametro.Replace(":", "").Length > 1) ListaEventos.Add(new Eventos(Parametro.Substring(3, 1), Parametro.Substring(5, Parametro.Length - 5), VConexao, VConexaoProvider));
 							else {
-								string[] arqTemp2 = arqTemp[1].Split((char)61); // '='
+								string[] arqTemp2 = arqTemp[1].Split('=');
 								ListaEventos.Add(new Eventos(arqTemp2[0], MontaParametro(arqTemp2,"=", 1), VConexao, VConexaoProvider));
 							}
 						}
@@ -419,7 +418,7 @@ using FastReport;
                                         {
                                             if (ListaLida[indiceParametro] != null)
                                             {
-                                                string[] arqTemp = ListaLida[indiceParametro].Split((char)61); // '='
+                                                string[] arqTemp = ListaLida[indiceParametro].Split('=');
                                                 // This assumes every kept token is at least three
                                                 // characters long, since Substring(0, 3) throws on
                                                 // anything shorter. That exception ends up in the
@@ -633,7 +632,7 @@ using FastReport;
                         {
                             // The printer name is upper-cased before validation. An invalid name
                             // falls back to the default printer.
-                            VPrinter = ProgramLanvinexReport.DefineImpressora(VPrinter.ToUpper());
+                            VPrinter = DefineImpressora(VPrinter.ToUpper());
                             FormDesigner.Designer.cmdOpen.LoadFile(VArqRelatorioSaida);
                             FormDesigner.Designer.ActiveReport.PrintSettings.Printer = VPrinter;
                             FormDesigner.Designer.ActiveReport.PrintSettings.ShowDialog = false;
