@@ -53,9 +53,9 @@ namespace DevComponents.DotNetBar
             _HScrollBar.Scroll += new ScrollEventHandler(HScrollBarScroll);
             _HScrollBar.CreateControl();
 
-            _Thumb = new Control();
-            this.Controls.Add(_Thumb);
-            _Thumb.CreateControl();
+            _ScrollCorner = new Control();
+            this.Controls.Add(_ScrollCorner);
+            _ScrollCorner.CreateControl();
 
             // Setting these two properties runs UpdateColors, which fills FColor1 and the others
             // before the first paint.
@@ -75,7 +75,7 @@ namespace DevComponents.DotNetBar
         private eDotNetBarStyle m_ColorSchemeStyle = eDotNetBarStyle.Office2003;
         private VScrollBarAdv _VScrollBar;
         private HScrollBarAdv _HScrollBar;
-        private Control _Thumb;
+        private Control _ScrollCorner;
         private bool _AutoScroll;
         private Point _AutoScrollPosition = Point.Empty;
         private Size _AutoScrollMinSize = Size.Empty;
@@ -263,7 +263,7 @@ namespace DevComponents.DotNetBar
 
             _HScrollBar.Appearance = appearance;
             _VScrollBar.Appearance = appearance;
-            _Thumb.BackColor = FColor1;
+            _ScrollCorner.BackColor = FColor1;
         }
 
         private Bitmap CloneBitmap(System.Drawing.Image source)
@@ -284,8 +284,7 @@ namespace DevComponents.DotNetBar
             {
                 // The image is copied into a new bitmap so the result does not depend on the
                 // stream, which is disposed on return.
-                Bitmap bmp = CloneBitmap(image);
-                return bmp;
+                return CloneBitmap(image);
             }
         }
 
@@ -370,7 +369,7 @@ namespace DevComponents.DotNetBar
             {
                 _VScrollBar.Visible = false;
                 _HScrollBar.Visible = false;
-                _Thumb.Visible = false;
+                _ScrollCorner.Visible = false;
                 return;
             }
             Rectangle clientRect = this.ClientRectangle;
@@ -457,7 +456,7 @@ namespace DevComponents.DotNetBar
             Rectangle clientRect = this.ClientRectangle;
             RECT r = RECT.FromXYWH(clientRect.X, clientRect.Y, clientRect.Width, clientRect.Height);
             RECT cr = RECT.FromXYWH(clientRect.X, clientRect.Y, clientRect.Width, clientRect.Height);
-            int res = ScrollWindowEx(this.Handle, xAmount, yAmount, IntPtr.Zero, ref r, IntPtr.Zero, ref cr, 2 | 4);
+            ScrollWindowEx(this.Handle, xAmount, yAmount, IntPtr.Zero, ref r, IntPtr.Zero, ref cr, 2 | 4);
         }
 
         private void RepositionScrollBars()
@@ -482,14 +481,14 @@ namespace DevComponents.DotNetBar
                 _VScrollBar.Bounds = new Rectangle(clientRect.Right - _VScrollBar.Width + 1, clientRect.Y, _VScrollBar.Width, h);
             }
 
-            // _Thumb fills the square left uncovered where the two bars meet. It is shown only
-            // when both bars are visible.
+            // _ScrollCorner fills the square left uncovered where the two bars meet. It is shown
+            // only when both bars are visible.
             if (_VScrollBar.Visible && _HScrollBar.Visible)
             {
-                _Thumb.Visible = true;
-                _Thumb.Bounds = new Rectangle(_HScrollBar.Bounds.Right, _VScrollBar.Bounds.Bottom, _VScrollBar.Width, _HScrollBar.Height);
+                _ScrollCorner.Visible = true;
+                _ScrollCorner.Bounds = new Rectangle(_HScrollBar.Bounds.Right, _VScrollBar.Bounds.Bottom, _VScrollBar.Width, _HScrollBar.Height);
             }
-            else _Thumb.Visible = false;
+            else _ScrollCorner.Visible = false;
         }
         #endregion
 
