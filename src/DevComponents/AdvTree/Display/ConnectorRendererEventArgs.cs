@@ -14,17 +14,16 @@ namespace DevComponents.AdvTree.Display
         /// <summary>
         /// Starts as Point.Empty, a zero shift, unless a caller sets it.
         /// </summary>
-        public System.Drawing.Point Offset = System.Drawing.Point.Empty;
+        public Point Offset = Point.Empty;
 
-        public DevComponents.AdvTree.Display.Node FromNode;
-        public DevComponents.DotNetBar.ElementStyle StyleFromNode;
-        public DevComponents.AdvTree.Display.Node ToNode;
-        public DevComponents.DotNetBar.ElementStyle StyleToNode;
-        public System.Drawing.Graphics Graphics;
+        public Node FromNode;
+        public ElementStyle StyleFromNode;
+        public Node ToNode;
+        public ElementStyle StyleToNode;
+        public Graphics Graphics;
         public bool IsRootNode;
-        public DevComponents.AdvTree.Display.NodeConnector NodeConnector;
+        public NodeConnector NodeConnector;
         public ConnectorPointsCollection ConnectorPoints;
-        // Methods
         public ConnectorRendererEventArgs() { }
     }
 }
